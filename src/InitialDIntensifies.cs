@@ -3,6 +3,7 @@ using GTA;
 using GTA.Math;
 using GTA.Native;
 using System.Windows.Forms;
+using Control = GTA.Control;
 
 public class InitialDIntensifies : Script
 {
