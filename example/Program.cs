@@ -16,7 +16,6 @@ class Program
         {
             List<Control> held = new List<Control>();
             string cheat = null;
-            int ms = 16;
             foreach (string word in line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] pair = word.Split('='), v = pair[pair.Length - 1].Split(',');
@@ -28,7 +27,6 @@ class Program
                         case "vehicle": Game.Player.Character.CurrentVehicle = pair[1] == "none" ? null : vehicle = new Vehicle(pair[1]); break;
                         case "vel": vehicle.Velocity = new Vector3(float.Parse(v[0]), float.Parse(v[1]), float.Parse(v[2])); break;
                         case "spin": vehicle.RotationVelocity = new Vector3(0, 0, float.Parse(v[0])); break;
-                        case "ms": ms = int.Parse(v[0]); break;
                         default: held.Add((Control)Enum.Parse(typeof(Control), word)); break;
                     }
                 }
@@ -37,7 +35,7 @@ class Program
                     Console.WriteLine("unknown word: " + word);
                 }
             }
-            Host.Frame(script, ms, cheat, held.ToArray());
+            Host.Frame(script, 16, cheat, held.ToArray());
         }
     }
 }

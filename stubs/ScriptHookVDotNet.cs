@@ -1,5 +1,5 @@
 // Stand-in for GTA V and ScriptHookVDotNet (v2 API): the members InitialDIntensifies calls, on a small world state
-// that the game's part (example/, tests/) sets each frame. No physics, no drawing: each effect is a line on Host.Out.
+// that the game's part (example/, tests/) sets each frame. Each effect is a line on Host.Out.
 using System;
 using System.Collections.Generic;
 using System.IO;
