@@ -35,7 +35,12 @@ public class InitialDIntensifies : Script
         Vehicle CurrentVehicle = Game.Player.Character.CurrentVehicle;        
         #region Basic Settings
         if (!CanWeUse(CurrentVehicle))
+        {
+            if (hackstatus)
+                Function.Call(Hash.SET_VEHICLE_REDUCE_GRIP, GetLastVehicle(Game.Player.Character), false);
+            hackstatus = false;
             return;
+        }
 
         if (WasCheatStringJustEntered("drift"))
         {
@@ -110,7 +115,7 @@ public class InitialDIntensifies : Script
         if (Game.GameTime > intervalmilisec)
         {                        
             intervalmilisec = Game.GameTime + interval;
-            if (Tractionhack)
+            if (Tractionhack || hackstatus)
             {
                 if (CurrentVehicle.Model.IsCar || CurrentVehicle.Model.IsQuadbike)
                 {

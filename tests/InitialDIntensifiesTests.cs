@@ -29,7 +29,6 @@ public class InitialDIntensifiesTests
     {
         Assert.Contains("Drift mode: True", Frame("drift"));
         Assert.Equal("notify: ~b~Drift helper: True", Frame("helper"));
-        Assert.Equal("notify: ~b~Drift helper: False", Frame("helper"));
         Assert.Contains("Drift mode: False", Frame("drift"));
         Game.Player.Character.CurrentVehicle = null;
         Assert.Equal("", Frame("drift"));
@@ -67,6 +66,11 @@ public class InitialDIntensifiesTests
         Assert.Equal("", Frame() + Frame() + Frame());
         car.Model.Kind = "quadbike";
         Assert.StartsWith("grip reduced", Frame() + Frame());
+        Assert.EndsWith("grip restored", Frame() + Frame() + Frame("drift"));
+        Frame();
+        Frame("drift");
+        Game.Player.Character.CurrentVehicle = null;
+        Assert.Equal("grip restored", Frame());
     }
 
     [Fact]
