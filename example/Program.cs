@@ -35,7 +35,7 @@ class Program
                     Console.WriteLine("unknown word: " + word);
                 }
             }
-            Host.Frame(script, 16, cheat, held.ToArray());
+            Host.Frame(script, cheat, held.ToArray());
         }
     }
 }

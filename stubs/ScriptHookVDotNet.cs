@@ -13,13 +13,13 @@ namespace GTA
         internal static HashSet<Control> Held = new HashSet<Control>(), Before, Disabled = new HashSet<Control>();
         internal static string Cheat, HelpText;
 
-        public static void Frame(Script script, int ms, string cheat, params Control[] held)
+        public static void Frame(Script script, string cheat, params Control[] held)
         {
             Before = Held;
             Held = new HashSet<Control>(held);
             Disabled.Clear();
             Cheat = cheat;
-            Game.GameTime += ms;
+            Game.GameTime += 16;
             script.RaiseTick();
         }
     }

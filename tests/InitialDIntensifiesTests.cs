@@ -20,7 +20,7 @@ public class InitialDIntensifiesTests
     string Frame(string cheat = null, params Control[] held)
     {
         log.GetStringBuilder().Clear();
-        Host.Frame(script, 16, cheat, held);
+        Host.Frame(script, cheat, held);
         return log.ToString().Trim();
     }
 
