@@ -7,13 +7,13 @@ using Control = GTA.Control;
 
 public class InitialDIntensifies : Script
 {
-    int intervalmilisec;
+    int NextPulseTime;
     bool Tractionhack;
-    bool hackstatus;
+    bool GripReduced;
     bool DriftHelper;
     int ExtraNoGripInterval = 2;
     int interval = 20;    
-    bool CanIntensify = true;
+    bool SubtitleWhileDrifting = true;
 
     Keys Key1 = Keys.A;
     Keys Key2 = Keys.D;
@@ -23,7 +23,7 @@ public class InitialDIntensifies : Script
         ScriptSettings Conf = GTA.ScriptSettings.Load("scripts\\DriftOnDemand.ini");
         if (Conf != null)
         {
-            CanIntensify = Conf.GetValue<bool>("SETTINGS", "SubtitleWhileDrifting", true);
+            SubtitleWhileDrifting = Conf.GetValue<bool>("SETTINGS", "SubtitleWhileDrifting", true);
             Key1 = Conf.GetValue<Keys>("SETTINGS", "Key1", Keys.A);   
             Key2 = Conf.GetValue<Keys>("SETTINGS", "Key2", Keys.D);
         }
@@ -36,9 +36,9 @@ public class InitialDIntensifies : Script
         #region Basic Settings
         if (!CanWeUse(CurrentVehicle))
         {
-            if (hackstatus)
+            if (GripReduced)
                 Function.Call(Hash.SET_VEHICLE_REDUCE_GRIP, GetLastVehicle(Game.Player.Character), false);
-            hackstatus = false;
+            GripReduced = false;
             return;
         }
 
@@ -112,24 +112,24 @@ public class InitialDIntensifies : Script
             }
         }
         #endregion
-        if (Game.GameTime > intervalmilisec)
+        if (Game.GameTime > NextPulseTime)
         {                        
-            intervalmilisec = Game.GameTime + interval;
-            if (Tractionhack || hackstatus)
+            NextPulseTime = Game.GameTime + interval;
+            if (Tractionhack || GripReduced)
             {
                 if (CurrentVehicle.Model.IsCar || CurrentVehicle.Model.IsQuadbike)
                 {
-                    if (hackstatus)
+                    if (GripReduced)
                     {
-                        intervalmilisec = Game.GameTime + interval;
+                        NextPulseTime = Game.GameTime + interval;
                         Function.Call(Hash.SET_VEHICLE_REDUCE_GRIP, CurrentVehicle, false);
-                        hackstatus = !hackstatus;
+                        GripReduced = !GripReduced;
                     }
                     else if (Math.Abs(Function.Call<Vector3>(Hash.GET_ENTITY_SPEED_VECTOR, CurrentVehicle, true).Normalized.X) > 0.05f)
                     {
-                        intervalmilisec = Game.GameTime + ExtraNoGripInterval;
+                        NextPulseTime = Game.GameTime + ExtraNoGripInterval;
                         Function.Call(Hash.SET_VEHICLE_REDUCE_GRIP, CurrentVehicle, true);
-                        hackstatus = !hackstatus;
+                        GripReduced = !GripReduced;
                     }
                 }
             }
@@ -160,18 +160,18 @@ public class InitialDIntensifies : Script
         Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, text);
         Function.Call(Hash.DISPLAY_HELP_TEXT_FROM_STRING_LABEL, 0, 0, 1, -1);
     }
-    Vehicle GetLastVehicle(Ped RecieveOrder)
+    Vehicle GetLastVehicle(Ped ped)
     {        
         Vehicle LastVehicle = null;
 
-        if (Function.Call<Vehicle>(Hash.GET_VEHICLE_PED_IS_IN, RecieveOrder, true) != null)
+        if (Function.Call<Vehicle>(Hash.GET_VEHICLE_PED_IS_IN, ped, true) != null)
         {
-            LastVehicle = Function.Call<Vehicle>(Hash.GET_VEHICLE_PED_IS_IN, RecieveOrder, true);
+            LastVehicle = Function.Call<Vehicle>(Hash.GET_VEHICLE_PED_IS_IN, ped, true);
             return LastVehicle;
         }
-        if (Function.Call<Vehicle>(Hash.GET_VEHICLE_PED_IS_IN, RecieveOrder, false) != null)
+        if (Function.Call<Vehicle>(Hash.GET_VEHICLE_PED_IS_IN, ped, false) != null)
         {
-            LastVehicle = Function.Call<Vehicle>(Hash.GET_VEHICLE_PED_IS_IN, RecieveOrder, false);
+            LastVehicle = Function.Call<Vehicle>(Hash.GET_VEHICLE_PED_IS_IN, ped, false);
             return LastVehicle;
         }
         return LastVehicle;
