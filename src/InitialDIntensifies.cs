@@ -162,18 +162,14 @@ public class InitialDIntensifies : Script
     }
     Vehicle GetLastVehicle(Ped ped)
     {        
-        Vehicle LastVehicle = null;
-
         if (Function.Call<Vehicle>(Hash.GET_VEHICLE_PED_IS_IN, ped, true) != null)
         {
-            LastVehicle = Function.Call<Vehicle>(Hash.GET_VEHICLE_PED_IS_IN, ped, true);
-            return LastVehicle;
+            return Function.Call<Vehicle>(Hash.GET_VEHICLE_PED_IS_IN, ped, true);
         }
         if (Function.Call<Vehicle>(Hash.GET_VEHICLE_PED_IS_IN, ped, false) != null)
         {
-            LastVehicle = Function.Call<Vehicle>(Hash.GET_VEHICLE_PED_IS_IN, ped, false);
-            return LastVehicle;
+            return Function.Call<Vehicle>(Hash.GET_VEHICLE_PED_IS_IN, ped, false);
         }
-        return LastVehicle;
+        return null;
     }
 }
