@@ -18,15 +18,15 @@ class Program
             string cheat = null;
             foreach (string word in line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                string[] pair = word.Split('='), v = pair[pair.Length - 1].Split(',');
+                string[] pair = word.Split('='), numbers = pair[pair.Length - 1].Split(',');
                 try
                 {
                     switch (pair[0])
                     {
                         case "cheat": cheat = pair[1]; break;
                         case "vehicle": Game.Player.Character.CurrentVehicle = pair[1] == "none" ? null : vehicle = new Vehicle(pair[1]); break;
-                        case "vel": vehicle.Velocity = new Vector3(float.Parse(v[0]), float.Parse(v[1]), float.Parse(v[2])); break;
-                        case "spin": vehicle.RotationVelocity = new Vector3(0, 0, float.Parse(v[0])); break;
+                        case "vel": vehicle.Velocity = new Vector3(float.Parse(numbers[0]), float.Parse(numbers[1]), float.Parse(numbers[2])); break;
+                        case "spin": vehicle.RotationVelocity = new Vector3(0, 0, float.Parse(numbers[0])); break;
                         default: held.Add((Control)Enum.Parse(typeof(Control), word)); break;
                     }
                 }
